@@ -3,7 +3,7 @@ using System.Web;
 using System.Web.Mvc;
 using MvcApplication1.Models;
 
-using System.Data.Entity;
+using Microsoft.EntityFrameworkCore;
 
 namespace MvcApplication1.Controllers
 {

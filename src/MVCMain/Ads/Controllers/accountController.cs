@@ -6,7 +6,6 @@ using System.Web.Mvc;
 
 using MvcApplication1.Models;
 using System.IO;
-using MvcApplication1.ViewModel;
 
 namespace MvcApplication1.Controllers
 {

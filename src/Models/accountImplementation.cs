@@ -1,0 +1,67 @@
+using System.Collections.Generic;
+using System.Linq;
+
+namespace MvcApplication1.Models
+{
+    public class accountImplementation
+    {
+        private Database1Entities db = new Database1Entities();
+
+        public void insert(User user)
+        {
+            db.Users.Add(user);
+            db.SaveChanges();
+        }
+
+        public bool verify(string mail, string pwd)
+        {
+            return db.Users.Any(x => x.Email == mail && x.Password == pwd);
+        }
+
+        public string getId(string mail, string pwd)
+        {
+            return db.Users.First(x => x.Email == mail && x.Password == pwd).Id.ToString();
+        }
+
+        public List<TimeLine> timeline(string mail, int id)
+        {
+            return db.TimeLines.Where(x => x.UserID == id && db.Users.Any(u => u.Id == id && u.Email == mail)).ToList();
+        }
+
+        public void saveTimeLineData(TimeLine post)
+        {
+            db.TimeLines.Add(post);
+            db.SaveChanges();
+        }
+
+        public byte[] GetImageFromDataBase(int id)
+        {
+            TimeLine post = db.TimeLines.Find(id);
+            return post == null ? null : post.Photo;
+        }
+
+        public TimeLine updatePost(int id)
+        {
+            return db.TimeLines.Find(id);
+        }
+
+        public void saveUpdatedData(int id, TimeLine post)
+        {
+            TimeLine old = db.TimeLines.Find(id);
+            old.Photo = post.Photo ?? old.Photo;
+            old.Phone = post.Phone ?? old.Phone;
+            old.Company = post.Company ?? old.Company;
+            old.Description = post.Description ?? old.Description;
+            old.Prices = post.Prices ?? old.Prices;
+            old.City = post.City ?? old.City;
+            old.StreetAddress = post.StreetAddress ?? old.StreetAddress;
+            db.SaveChanges();
+        }
+
+        public void deletePost(int id)
+        {
+            db.TimeLines.Remove(db.TimeLines.Find(id));
+            db.SaveChanges();
+        }
+    }
+}
