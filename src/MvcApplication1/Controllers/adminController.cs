@@ -24,7 +24,7 @@ namespace MvcApplication1.Controllers
             ViewBag.postCount = posts.Count();
             ViewBag.userCount = users.Count();
             HttpCookie emailCookie = Request.Cookies["email"];
-            if (emailCookie == null || emailCookie.Value != "admin@site.example")
+            if (emailCookie == null || emailCookie.Value != "admin@classifieds.example")
             {
                return RedirectToAction("signup", "account");
             }

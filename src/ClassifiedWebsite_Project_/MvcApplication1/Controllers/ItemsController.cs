@@ -47,7 +47,7 @@ namespace MvcApplication1.Controllers
             {
                 return RedirectToAction("/");
             }
-            return RedirectToAction("loadedItems");
+            return RedirectToAction("loadedItems", new { category = "vehicles" });
         }
 
         //GET: mobile
@@ -58,7 +58,7 @@ namespace MvcApplication1.Controllers
             var timeLine = db.TimeLines;
             List<TimeLine> data = timeLine.Where(x => x.Category == "mobile").ToList();
             ViewBag.data = data;
-            return RedirectToAction("/Items/loadedItems");
+            return RedirectToAction("loadedItems", new { category = "mobile" });
         }
 
 
@@ -70,7 +70,7 @@ namespace MvcApplication1.Controllers
             var timeLine = db.TimeLines;
             List<TimeLine> data = timeLine.Where(x => x.Category == "furniture").ToList();
             ViewBag.data = data;
-            return RedirectToAction("/Items/loadedItems");
+            return RedirectToAction("loadedItems", new { category = "furniture" });
         }
 
         //GET: bicycles
@@ -81,7 +81,7 @@ namespace MvcApplication1.Controllers
             var timeLine = db.TimeLines;
             List<TimeLine> data = timeLine.Where(x => x.Category == "bicycle").ToList();
             ViewBag.data = data;
-            return RedirectToAction("/Items/loadedItems");
+            return RedirectToAction("loadedItems", new { category = "bicycle" });
         }
 
         //GET: bikes
@@ -92,7 +92,7 @@ namespace MvcApplication1.Controllers
             var timeLine = db.TimeLines;
             List<TimeLine> data = timeLine.Where(x => x.Category == "bikes").ToList();
             ViewBag.data = data;
-            return RedirectToAction("/Items/loadedItems");
+            return RedirectToAction("loadedItems", new { category = "bikes" });
         }
 
 
@@ -105,7 +105,7 @@ namespace MvcApplication1.Controllers
             var timeLine = db.TimeLines;
             List<TimeLine> data = timeLine.Where(x => x.Category == "books").ToList();
             ViewBag.data = data;
-            return RedirectToAction("/Items/loadedItems");
+            return RedirectToAction("loadedItems", new { category = "books" });
         }
 
         //GET: fashion
@@ -116,7 +116,7 @@ namespace MvcApplication1.Controllers
             var timeLine = db.TimeLines;
             List<TimeLine> data = timeLine.Where(x => x.Category == "fashion").ToList();
             ViewBag.data = data;
-            return RedirectToAction("/Items/loadedItems");
+            return RedirectToAction("loadedItems", new { category = "fashion" });
         }
 
         //GET: animals
@@ -127,7 +127,7 @@ namespace MvcApplication1.Controllers
             var timeLine = db.TimeLines;
             List<TimeLine> data = timeLine.Where(x => x.Category == "animals").ToList();
             ViewBag.data = data;
-            return RedirectToAction("/Items/loadedItems");
+            return RedirectToAction("loadedItems", new { category = "animals" });
         }
 
         //GET: computers
@@ -138,7 +138,7 @@ namespace MvcApplication1.Controllers
             var timeLine = db.TimeLines;
             List<TimeLine> data = timeLine.Where(x => x.Category == "computer").ToList();
             ViewBag.data = data;
-            return RedirectToAction("/Items/loadedItems");
+            return RedirectToAction("loadedItems", new { category = "computer" });
         }
 
         //Others
@@ -149,7 +149,7 @@ namespace MvcApplication1.Controllers
             var timeLine = db.TimeLines;
             List<TimeLine> data = timeLine.Where(x => x.Category == "Other").ToList();
             ViewBag.data = data;
-            return RedirectToAction("/Items/loadedItems");
+            return RedirectToAction("loadedItems", new { category = "Other" });
         }
 
         //Search Action goes here
@@ -157,7 +157,7 @@ namespace MvcApplication1.Controllers
         [HttpPost]
         public ActionResult searchResult()
         {
-            return RedirectToAction("loadedItems1");
+            return RedirectToAction("loadedItems1", new { ItemName = Request["ItemName"], city = Request["city"] });
         }
 
         //js function to get value

@@ -107,6 +107,7 @@ namespace MvcApplication1.Controllers
                 Boolean b = acc.verify(mail, pwd);
                 if(b && mail =="admin@classifieds.example" && pwd=="admin")
                 {
+                    Response.Cookies["email"].Value = mail;
                     return Redirect("/admin/dashboard");
                 }
                 else if(b)
