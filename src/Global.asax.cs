@@ -1,4 +1,3 @@
-using System;
 using System.Web.Mvc;
 using System.Web.Routing;
 using MvcApplication1.Controllers;
