@@ -16,7 +16,7 @@ namespace MvcApplication1.Models
 
         protected override void OnModelCreating(ModelBuilder model)
         {
-            model.Entity<User>().HasData(new User { Id = 1, Name = "admin", Email = "admin@classifieds.example", Password = "admin" });
+            model.Entity<User>().HasData(new User { Id = 1, Name = "admin", Email = "admin@classifieds.example", Password = accountImplementation.Hash(ConfigurationManager.AppSettings["adminPassword"]) });
         }
     }
 

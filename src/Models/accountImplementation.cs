@@ -1,5 +1,7 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Security.Cryptography;
 
 namespace MvcApplication1.Models
 {
@@ -9,18 +11,35 @@ namespace MvcApplication1.Models
 
         public void insert(User user)
         {
+            user.Password = Hash(user.Password);
             db.Users.Add(user);
             db.SaveChanges();
         }
 
         public bool verify(string mail, string pwd)
         {
-            return db.Users.Any(x => x.Email == mail && x.Password == pwd);
+            return db.Users.Where(x => x.Email == mail).AsEnumerable().Any(x => Matches(x.Password, pwd));
         }
 
         public string getId(string mail, string pwd)
         {
-            return db.Users.First(x => x.Email == mail && x.Password == pwd).Id.ToString();
+            return db.Users.Where(x => x.Email == mail).AsEnumerable().First(x => Matches(x.Password, pwd)).Id.ToString();
+        }
+
+        // A password is stored as "salt:hash" (PBKDF2); one stored as it was typed, before hashing came in, is compared as it is.
+        public static string Hash(string pwd)
+        {
+            var kdf = new Rfc2898DeriveBytes(pwd ?? "", 16, 10000);
+            return Convert.ToBase64String(kdf.Salt) + ":" + Convert.ToBase64String(kdf.GetBytes(32));
+        }
+
+        static bool Matches(string stored, string pwd)
+        {
+            string[] parts = (stored ?? "").Split(':');
+            if (parts.Length != 2)
+                return stored == pwd;
+            var kdf = new Rfc2898DeriveBytes(pwd ?? "", Convert.FromBase64String(parts[0]), 10000);
+            return Convert.ToBase64String(kdf.GetBytes(32)) == parts[1];
         }
 
         public List<TimeLine> timeline(string mail, int id)

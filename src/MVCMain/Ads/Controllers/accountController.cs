@@ -6,6 +6,7 @@ using System.Web.Mvc;
 
 using MvcApplication1.Models;
 using System.IO;
+using System.Configuration;
 
 namespace MvcApplication1.Controllers
 {
@@ -105,7 +106,7 @@ namespace MvcApplication1.Controllers
             if(user!=null)
             {
                 Boolean b = acc.verify(mail, pwd);
-                if(b && mail =="admin@classifieds.example" && pwd=="admin")
+                if(b && mail =="admin@classifieds.example" && pwd==ConfigurationManager.AppSettings["adminPassword"])
                 {
                     Response.Cookies["email"].Value = mail;
                     return Redirect("/admin/dashboard");
