@@ -92,6 +92,7 @@ public class SiteTests
         var c = await SignedIn(name);
         Assert.Contains(name + "@x.example", await c.GetStringAsync("/account/timeline"));
         Assert.Equal("/account/signin", Location(await Post(Client(), "/account/verify", "Email", name + "@x.example", "Password", "wrong")));
+        Assert.Equal("/account/signin", Location(await Client().GetAsync("/account/timeline")));
     }
 
     [Fact]
@@ -140,7 +141,10 @@ public class SiteTests
     {
         var name = Unique();
         var c = await SignedIn(name);
-        Assert.Equal("/account/timeline", Location(await c.GetAsync("/account/deletePost/" + await PostAd(c, name))));
+        var id = await PostAd(c, name);
+        await Client().GetAsync("/account/deletePost/" + id);
+        Assert.Contains(name + ", mobile", await c.GetStringAsync("/account/timeline"));
+        Assert.Equal("/account/timeline", Location(await c.GetAsync("/account/deletePost/" + id)));
         Assert.DoesNotContain(name, (await c.GetStringAsync("/account/timeline")).Replace(name + "@", ""));
     }
 
@@ -185,7 +189,9 @@ public class SiteTests
     {
         string name = Unique(), ad = Unique();
         var id = await PostAd(await SignedIn(name), ad);
+        Assert.Equal("/account/signup", Location(await Client().GetAsync("/admin/deletePost/" + id)));
         var admin = await Admin();
+        Assert.Contains(ad, await admin.GetStringAsync("/admin/dashboard"));
         Assert.Equal("/admin/dashboard", Location(await admin.GetAsync("/admin/deletePost/" + id)));
         var userId = Regex.Match(await admin.GetStringAsync("/admin/dashboard"), name + "@x.example <a href=\"/admin/deleteUser/(\\d+)").Groups[1].Value;
         await admin.GetAsync("/admin/deleteUser/" + userId);

@@ -23,8 +23,7 @@ namespace MvcApplication1.Controllers
             ViewBag.count = messages.Count();
             ViewBag.postCount = posts.Count();
             ViewBag.userCount = users.Count();
-            HttpCookie emailCookie = Request.Cookies["email"];
-            if (emailCookie == null || emailCookie.Value != "admin@classifieds.example")
+            if ((string)Session["admin"] != "admin@classifieds.example")
             {
                return RedirectToAction("signup", "account");
             }
@@ -33,6 +32,10 @@ namespace MvcApplication1.Controllers
 
         public ActionResult deletePost(int Id)
         {
+            if ((string)Session["admin"] != "admin@classifieds.example")
+            {
+                return RedirectToAction("signup", "account");
+            }
             Database1Entities ctx = new Database1Entities();
             TimeLine post = ctx.TimeLines.Find(Id);
             ctx.TimeLines.Remove(post);
@@ -41,6 +44,10 @@ namespace MvcApplication1.Controllers
         }
         public ActionResult deleteUser(int Id)
         {
+            if ((string)Session["admin"] != "admin@classifieds.example")
+            {
+                return RedirectToAction("signup", "account");
+            }
             Database1Entities ctx = new Database1Entities();
             User user = ctx.Users.Find(Id);
             ctx.Users.Remove(user);

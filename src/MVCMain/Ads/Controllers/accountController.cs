@@ -68,8 +68,12 @@ namespace MvcApplication1.Controllers
         public ActionResult timeline()
         {
             ViewBag.Title = "Timeline Ad's Globe";
-            int id = int.Parse(Request.Cookies["userID"].Value);
-            var mail = Request.Cookies["email"].Value;
+            if (Session["userID"] == null)
+            {
+                return RedirectToAction("signin");
+            }
+            int id = int.Parse((string)Session["userID"]);
+            var mail = (string)Session["email"];
             ViewBag.mail = mail;
             List<TimeLine> lst = acc.timeline(mail,id);
             ViewBag.data = lst;
@@ -78,8 +82,8 @@ namespace MvcApplication1.Controllers
 
         public ActionResult postAd()
         {
-            string id = Request.Cookies["userID"] != null ? Request.Cookies["userID"].Value : null;
-            var mail = Request.Cookies["email"] != null ? Request.Cookies["email"].Value : null;
+            string id = (string)Session["userID"];
+            var mail = (string)Session["email"];
             if (id != null && mail!=null)
             {
                 ViewBag.mail = mail;
@@ -109,6 +113,7 @@ namespace MvcApplication1.Controllers
                 if(b && mail =="admin@classifieds.example" && pwd==ConfigurationManager.AppSettings["adminPassword"])
                 {
                     Response.Cookies["email"].Value = mail;
+                    Session["admin"] = mail;
                     return Redirect("/admin/dashboard");
                 }
                 else if(b)
@@ -116,7 +121,9 @@ namespace MvcApplication1.Controllers
                     Response.Cookies["email"].Value = mail;
                     Response.Cookies["userID"].Value = acc.getId(mail,pwd);
                     Response.Cookies["userID"].Expires = DateTime.Now.AddDays(1d);
-                    return RedirectToAction("/timeline");
+                    Session["email"] = mail;
+                    Session["userID"] = Response.Cookies["userID"].Value;
+                    return RedirectToAction("timeline");
                 }
                 else
                 {
@@ -135,7 +142,11 @@ namespace MvcApplication1.Controllers
             var file = Request.Files["ImageData"].ContentLength;
             var picture = Request.Files["ImageData"];
             
-            var data = Request["uid"];
+            var data = (string)Session["userID"];
+            if (data == null)
+            {
+                return RedirectToAction("signin");
+            }
             TimeLine TimeLine = new TimeLine { UserID = int.Parse(data), Company = Request["company"], Description = Request["details"], Phone = Request["phone"], StreetAddress = Request["address"], City = Request["city"], Prices = Request["price"], Category=Request["category"],Photo = ConvertToBytes(picture) };
             acc.saveTimeLineData(TimeLine);
             return RedirectToAction("timeline");
@@ -231,7 +242,10 @@ namespace MvcApplication1.Controllers
 
                 }
 
-                acc.saveUpdatedData(db, post);
+                if (acc.updatePost(db).UserID.ToString() == (string)Session["userID"])
+                {
+                    acc.saveUpdatedData(db, post);
+                }
 
             }
             catch (Exception ex)
@@ -246,7 +260,10 @@ namespace MvcApplication1.Controllers
 
         public ActionResult deletePost(Int32 Id)
         {
-            acc.deletePost(Id);
+            if (acc.updatePost(Id).UserID.ToString() == (string)Session["userID"])
+            {
+                acc.deletePost(Id);
+            }
             return RedirectToAction("timeline");
         }
     }
