@@ -10,9 +10,9 @@ namespace MvcApplication1.Controllers
     public class ItemsController : Controller
     {
         itemImplementation itemImp;
-        public ItemsController(itemImplementation o)
+        public ItemsController(itemImplementation itemImp)
         {
-            this.itemImp = o;
+            this.itemImp = itemImp;
         }
         // GET: Items/loadedItems
         public ActionResult loadedItems()
@@ -41,7 +41,7 @@ namespace MvcApplication1.Controllers
             List<TimeLine> data = timeLine.Where(x => x.Category == "vehicles").ToList();
             if (data != null)
             {
-                ViewBag.datu = data;
+                ViewBag.data = data;
             }
             else
             {

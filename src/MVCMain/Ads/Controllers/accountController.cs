@@ -14,9 +14,9 @@ namespace MvcApplication1.Controllers
     {
         private accountImplementation acc;
 
-        public accountController(accountImplementation I)
+        public accountController(accountImplementation acc)
         {
-            acc = I;
+            this.acc = acc;
         }
 
         public ActionResult signin()
@@ -205,7 +205,6 @@ namespace MvcApplication1.Controllers
             {
               
                 
-                var db = Id;
 
                 TimeLine post = new TimeLine();
                 if (Request.Files["ImageData"].ContentLength != 0)
@@ -242,9 +241,9 @@ namespace MvcApplication1.Controllers
 
                 }
 
-                if (acc.updatePost(db).UserID.ToString() == (string)Session["userID"])
+                if (acc.updatePost(Id).UserID.ToString() == (string)Session["userID"])
                 {
-                    acc.saveUpdatedData(db, post);
+                    acc.saveUpdatedData(Id, post);
                 }
 
             }
