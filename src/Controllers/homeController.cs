@@ -25,10 +25,10 @@ namespace MvcApplication1.Controllers
             Database1Entities db = new Database1Entities();
             
             Messages m = new Messages();
-            m.Name = (string)Request["Name"];
-            m.Email = (string)Request["Email"];
-            m.Subject = (string)Request["Subject"];
-            m.Msg = (string)Request["Msg"];
+            m.Name = Request["Name"];
+            m.Email = Request["Email"];
+            m.Subject = Request["Subject"];
+            m.Msg = Request["Msg"];
             m.seen = false;
             
             db.Messages1.Add(m);

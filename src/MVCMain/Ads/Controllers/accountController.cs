@@ -139,7 +139,6 @@ namespace MvcApplication1.Controllers
         [HttpPost]
         public ActionResult saveTimeLineData()
         {
-            var file = Request.Files["ImageData"].ContentLength;
             var picture = Request.Files["ImageData"];
             
             var data = (string)Session["userID"];
@@ -154,11 +153,8 @@ namespace MvcApplication1.Controllers
 
         public byte[] ConvertToBytes(HttpPostedFileBase image)
         {
-            byte[] imageBytes = null;
             BinaryReader reader = new BinaryReader(image.InputStream);
-          
-            imageBytes = reader.ReadBytes((int)image.ContentLength);
-            return imageBytes;
+            return reader.ReadBytes(image.ContentLength);
         }
 
 
@@ -209,7 +205,6 @@ namespace MvcApplication1.Controllers
                 TimeLine post = new TimeLine();
                 if (Request.Files["ImageData"].ContentLength != 0)
                 {
-                    var file = Request.Files["ImageData"].ContentLength;
                     var picture = Request.Files["ImageData"];
                     post.Photo = ConvertToBytes(picture);
                 }
