@@ -9,6 +9,14 @@ namespace MvcApplication1.Controllers
 {
     public class adminController : Controller
     {
+        protected override void OnActionExecuting(ActionExecutingContext filterContext)
+        {
+            if ((string)Session["admin"] != "admin@classifieds.example")
+            {
+                filterContext.Result = RedirectToAction("signup", "account");
+            }
+        }
+
         public ActionResult dashboard()
         {
             Database1Entities ctx = new Database1Entities();
@@ -23,19 +31,11 @@ namespace MvcApplication1.Controllers
             ViewBag.count = messages.Count();
             ViewBag.postCount = posts.Count();
             ViewBag.userCount = users.Count();
-            if ((string)Session["admin"] != "admin@classifieds.example")
-            {
-               return RedirectToAction("signup", "account");
-            }
             return View();
         }
 
         public ActionResult deletePost(int Id)
         {
-            if ((string)Session["admin"] != "admin@classifieds.example")
-            {
-                return RedirectToAction("signup", "account");
-            }
             Database1Entities ctx = new Database1Entities();
             TimeLine post = ctx.TimeLines.Find(Id);
             ctx.TimeLines.Remove(post);
@@ -44,10 +44,6 @@ namespace MvcApplication1.Controllers
         }
         public ActionResult deleteUser(int Id)
         {
-            if ((string)Session["admin"] != "admin@classifieds.example")
-            {
-                return RedirectToAction("signup", "account");
-            }
             Database1Entities ctx = new Database1Entities();
             User user = ctx.Users.Find(Id);
             ctx.Users.Remove(user);
